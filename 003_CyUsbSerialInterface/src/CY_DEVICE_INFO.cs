@@ -131,7 +131,7 @@ public unsafe struct CY_DEVICE_INFO
 /// and the remaining fields keep their positions.
 /// </summary>
 [StructLayout(LayoutKind.Sequential, CharSet = CharSet.Unicode, Pack = 1)]
-public unsafe struct SPI_CONFIG
+public unsafe struct CY_SPI_CONFIG
 {
     byte protocol;
     byte mode;

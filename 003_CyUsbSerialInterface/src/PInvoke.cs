@@ -283,3 +283,22 @@ internal struct DEV_BROADCAST_HDR
     public IntPtr dbch_reserved;
     public IntPtr dbch_handle;
 }
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+internal class DEV_BROADCAST_DEVICEINTERFACE
+{
+    public int dbcc_size;
+    public uint dbcc_devicetype;
+    public uint dbcc_reserved;
+    public Guid dbcc_classguid;
+}
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+internal class DEV_BROADCAST_HANDLE
+{
+    public int dbch_size;
+    public uint dbch_devicetype;
+    public uint dbch_reserved;
+    public IntPtr dbch_handle;
+    public IntPtr dbch_hdevnotify;
+}

@@ -17,6 +17,26 @@ public struct CY_VERSION
     byte MajorVersion, MinorVersion, Patch, BuildNumber;
 }
 
+/// <summary>
+/// Filled in by CyGetFirmwareVersion, which takes it by value: a class, so the library gets its address.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public class CyFirmwareVersion
+{
+    public byte majorVersion, minorVersion, patch, build;
+}
+
+/// <summary>
+/// One transfer: the caller's buffer and its length; the library reports the bytes moved in transferCount.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public unsafe struct CY_DATA_BUFFER
+{
+    public byte* buffer;
+    public uint length;
+    public uint transferCount;
+}
+
 #region UART DEFINITION
 /// <summary>
 /// Numeric values equal the baud rate itself, so a member can be passed directly as bits per
@@ -106,6 +126,14 @@ public enum CY_UART_STOP_BITS
     CY_UART_STOP_BIT_2 = 0x02
 }
 
+public enum CY_BIT_POS
+{
+    [Description("LSB first")]
+    CY_BIT_POS_LSB_FIRST = 0x00,
+    [Description("MSB first")]
+    CY_BIT_POS_MSB_FIRST = 0x01
+}
+
 public enum CY_UART_PARITY_MODE
 {
     [Description("None")]
@@ -179,6 +207,14 @@ public enum I2CMASTERMODE
     [Description("Master")]
     MASTER = 1
 }
+
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public struct CY_I2C_CONFIG
+{
+    public uint frequency;
+    public byte slaveAddress;
+    public I2CMASTERMODE mode;
+}
 #endregion
 
 #region SPI definitions
@@ -207,6 +243,19 @@ public enum CapsenseParamType
     NOISE_THRESHOLD,
     SENSOR_STATUS
 };
+
+/// <summary>
+/// One sensor's values, in the order of CapsenseParamType; a class, so the library fills it through its address.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Pack = 1)]
+public class CapsenseSensorData
+{
+    public ushort rawCount;
+    public ushort baseline;
+    public ushort fingerThreshold;
+    public ushort noiseThreshold;
+    public ushort sensorStatus;
+}
 
 public static class CyUSBSCConst
 {
