@@ -1,5 +1,7 @@
 using System;
 using System.IO;
+using System.Reflection;
+using System.Runtime.InteropServices;
 using System.Text;
 using CyUsbSerialInterface;
 using Xunit;
@@ -77,9 +79,20 @@ namespace Tests
         }
 
         [Fact]
-        public void UartWriteReadsBack()
+        public void UartConfigAndWritesReadBack()
         {
-            WithOpenDevice(handle => AssertLoopback(b => PInvoke.CyUARTWrite(handle, b, 0), b => PInvoke.CyUARTRead(handle, b, 0)));
+            WithOpenDevice(handle =>
+            {
+                // The record's fields are private, so its baud rate is set through reflection.
+                object boxed = new CY_UART_CONFIG();
+                typeof(CY_UART_CONFIG).GetField("CyUARTBaudRate", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(boxed, CY_UART_BAUDRATE.CY_US_UART_BAUD_115200);
+                CY_UART_CONFIG config = (CY_UART_CONFIG)boxed, read;
+                Assert.Equal(CY_SUCCESS, PInvoke.CySetUARTConfig(handle, config, 0));
+                Assert.Equal(CY_SUCCESS, PInvoke.CyGetUARTConfig(handle, &read, 0));
+                Assert.Equal(config, read);
+                AssertLoopback(b => PInvoke.CyUARTWrite(handle, b, 0), b => PInvoke.CyUARTRead(handle, b, 0));
+            });
         }
 
         [Fact]
@@ -122,16 +135,27 @@ namespace Tests
             {
                 byte[] config = new byte[512], read = new byte[512];
                 new Random(3).NextBytes(config);
+                // Clearing the JTAG block and then filling the CapSense block leaves the JTAG block clear.
+                Array.Clear(config, (int)CyUSBSCConst.CY_US_JTAG_CONFIG_OFFSET, (int)CyUSBSCConst.CY_US_JTAG_CONFIG_SIZE);
+                for (uint i = 0; i < CyUSBSCConst.CY_US_CAP_CONFIG_SIZE; i++)
+                    config[CyUSBSCConst.CY_US_CAP_CONFIG_OFFSET + i] = 0xCA;
                 fixed (byte* c = config, r = read)
                 {
                     Assert.Equal(CY_SUCCESS, PInvoke.CyWriteDeviceConfig(handle, c));
                     Assert.Equal(CY_SUCCESS, PInvoke.CyReadDeviceConfig(handle, r));
                 }
                 Assert.Equal(config, read);
+                Assert.Equal(new byte[CyUSBSCConst.CY_US_JTAG_CONFIG_SIZE],
+                    new ArraySegment<byte>(read, (int)CyUSBSCConst.CY_US_JTAG_CONFIG_OFFSET, (int)CyUSBSCConst.CY_US_JTAG_CONFIG_SIZE));
 
                 string firmware = Path.GetTempFileName();
                 File.WriteAllBytes(firmware, new byte[] { 1, 0, 0, 0, 2, 1, 0, 0 });
                 Assert.Equal(CY_SUCCESS, PInvoke.CyDownloadFirmware(handle, firmware));
+                CY_FIRMWARE_INFO info = new CY_FIRMWARE_INFO();
+                Assert.Equal(CY_SUCCESS, PInvoke.CyGetFirmwareInfo(firmware, ref info));
+                byte[] infoBytes = new byte[sizeof(CY_FIRMWARE_INFO)];
+                Marshal.Copy((IntPtr)(&info), infoBytes, 0, infoBytes.Length);
+                Assert.Equal(File.ReadAllBytes(firmware), infoBytes);
                 uint checksum;
                 Assert.Equal(CY_SUCCESS, PInvoke.CyReadChecksum(handle, &checksum));
                 Assert.Equal(1u + 0x102u, checksum);

@@ -100,6 +100,23 @@ namespace Tests
         }
 
         [Fact]
+        public void DisposeWhileRunningStopsTheThreadsAndASecondDisposeDoesNothing()
+        {
+            string source = TempFile(), sink = TempFile();
+            byte[] data = WriteSource(source);
+            int reports = 0;
+            USBEngine engine = LoopbackEngine(source, sink);
+            engine.factoryEvent += units => Interlocked.Increment(ref reports);
+            engine.Run();
+            WaitUntil(Holds(sink, data.Length));
+            engine.Dispose();
+            int reportsAtDispose = Volatile.Read(ref reports);
+            Thread.Sleep(300);
+            Assert.Equal(reportsAtDispose, Volatile.Read(ref reports));
+            engine.Dispose();
+        }
+
+        [Fact]
         public void EngineThatNeverRanDisposesCleanly()
         {
             new USBEngine().Dispose();

@@ -76,6 +76,7 @@ namespace Engine
 			// the destroy call.
 			if (CypressDevice != null)
 				cypressDestroy(CypressDevice);
+			CypressDevice = null;
 		}
 
 		/// <summary>
@@ -148,6 +149,8 @@ namespace Engine
 		{
 			if (disposing)
 			{
+				// Running threads are stopped before the device they use is destroyed.
+				Stop();
 				// The lists are cleared even if destroying the device throws.
 				try
 				{

@@ -74,7 +74,7 @@ namespace GraphLibrary
                                                             Color.Aqua, 
                                                             Color.DarkKhaki, 
                                                             Color.Magenta};
-        private Color[] RED_THEME_PALETTE = new Color[] { Color.DarkCyan,
+        private Color[] RED_THEME_PALETTE = new Color[] { Color.White,
             Color.Yellow,
             Color.DarkCyan,
             Color.DarkGreen,

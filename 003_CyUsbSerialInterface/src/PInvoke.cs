@@ -110,7 +110,7 @@ public static class PInvoke
     public static extern CY_RETURN_STATUS CyDownloadFirmware(IntPtr hHandle, string filePath);
 
     [DllImport("CyUSBSerial.dll", CharSet = CharSet.Ansi)]
-    public static extern CY_RETURN_STATUS CyGetFirmwareInfo(string filepath, CY_FIRMWARE_INFO pFirmwareInfo);
+    public static extern CY_RETURN_STATUS CyGetFirmwareInfo(string filepath, ref CY_FIRMWARE_INFO pFirmwareInfo);
 
     [DllImport("CyUSBSerial.dll", CharSet = CharSet.Ansi)]
     public static extern CY_RETURN_STATUS CyGetSignature(IntPtr hHandle, IntPtr pSignature);

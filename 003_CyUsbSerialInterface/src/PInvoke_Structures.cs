@@ -181,10 +181,7 @@ public struct CY_UART_CONFIG
     byte CyRXGPIO;
     byte CyCTSGPIO;
     byte CyRTSGPIO;
-    /// <summary>
-    /// A single byte cannot carry the baud values in CY_UART_BAUDRATE above 255.
-    /// </summary>
-    byte CyUARTBaudRate;
+    CY_UART_BAUDRATE CyUARTBaudRate;
     CY_UART_MODE CyUARTMode;
     CY_UART_DATA_WIDTH CyUARTDataWidth;
     CY_BIT_POS CyUARTBitPos;
@@ -265,7 +262,7 @@ public static class CyUSBSCConst
     /// </summary>
     public const uint CY_US_SCB_CONFIG_SIZE = 0x10;
     public const uint CY_US_SCB_CONFIG_OFFSET = 0x20;
-    public const uint CY_US_JTAG_CONFIG_SIZE = 0x10;
+    public const uint CY_US_JTAG_CONFIG_SIZE = 0x02;
     public const uint CY_US_JTAG_CONFIG_OFFSET = 0x33;
     public const uint CY_US_CAP_CONFIG_SIZE = 0x10;
     public const uint CY_US_CAP_CONFIG_OFFSET = 0x35;

@@ -52,7 +52,8 @@ typedef struct {
 
 /* CY_UART_CONFIG as CySetUARTConfig gets it by value: the marshaller makes the bool a four-byte BOOL. */
 typedef struct {
-    uint8_t gpio[4], baudRate;
+    uint8_t gpio[4];
+    int32_t baudRate;
     int32_t mode, dataWidth, bitPos, stopBits, parityMode;
     int32_t txRetryOnNack;
     uint8_t dropOnRxErrors;
@@ -61,7 +62,8 @@ typedef struct {
 
 /* CY_UART_CONFIG as CyGetUARTConfig gets it by pointer: the runtime's own layout, bool one byte. */
 typedef struct {
-    uint8_t gpio[4], baudRate;
+    uint8_t gpio[4];
+    int32_t baudRate;
     int32_t mode, dataWidth, bitPos, stopBits, parityMode;
     uint8_t txRetryOnNack;
     uint8_t dropOnRxErrors;
@@ -299,11 +301,14 @@ int CyDownloadFirmware(void *h, const char *filePath)
     return status;
 }
 
-/* The record comes by value, so nothing can be handed back in it: the file is only checked. */
-int CyGetFirmwareInfo(const char *filePath, CY_FIRMWARE_INFO info)
+/* An image begins with its CY_FIRMWARE_INFO record. */
+int CyGetFirmwareInfo(const char *filePath, CY_FIRMWARE_INFO *info)
 {
     uint32_t rows[FLASH_ROWS];
-    return load_firmware(filePath, rows);
+    int status = load_firmware(filePath, rows);
+    if (status == CY_SUCCESS)
+        memcpy(info, rows, sizeof *info);
+    return status;
 }
 
 int CyGetSignature(void *h, uint8_t *signature)
