@@ -53,8 +53,7 @@ typedef struct {
 /* CY_UART_CONFIG as CySetUARTConfig gets it by value: the marshaller makes the bool a four-byte BOOL. */
 typedef struct {
     uint8_t gpio[4];
-    int32_t baudRate;
-    int32_t mode, dataWidth, bitPos, stopBits, parityMode;
+    int32_t baudRate, mode, dataWidth, bitPos, stopBits, parityMode;
     int32_t txRetryOnNack;
     uint8_t dropOnRxErrors;
     int32_t flowControl;
@@ -63,8 +62,7 @@ typedef struct {
 /* CY_UART_CONFIG as CyGetUARTConfig gets it by pointer: the runtime's own layout, bool one byte. */
 typedef struct {
     uint8_t gpio[4];
-    int32_t baudRate;
-    int32_t mode, dataWidth, bitPos, stopBits, parityMode;
+    int32_t baudRate, mode, dataWidth, bitPos, stopBits, parityMode;
     uint8_t txRetryOnNack;
     uint8_t dropOnRxErrors;
     int32_t flowControl;
