@@ -1,5 +1,5 @@
 // Stand-in for the native data acquisition library that USBEngine drives, and for the Cypress USB
-// device behind it. It exports only what 001_Engine calls. The device is a loopback: the bytes
+// device behind it. It exports only what Engine calls. The device is a loopback: the bytes
 // written to its OUT endpoint are the bytes its IN endpoint reads, in order.
 #include <chrono>
 #include <condition_variable>

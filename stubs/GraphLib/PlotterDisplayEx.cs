@@ -1,5 +1,5 @@
 // Stand-in for the GraphLib plotting control that LineGraphControl wraps: only the members that
-// 002_GraphLibrary uses. It paints its background in a gradient from the top colour to the bottom
+// GraphLibrary uses. It paints its background in a gradient from the top colour to the bottom
 // colour and a grid in its solid and dashed grid colours; that is all it draws.
 using System.Collections.Generic;
 using System.Drawing;

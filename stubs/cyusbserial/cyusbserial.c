@@ -1,6 +1,6 @@
 /*
  * Stand-in for the Windows USB-Serial bridge library (cyusbserial.dll) and one device behind it.
- * It exports the entry points that 003_CyUsbSerialInterface/src/PInvoke.cs declares, taking that
+ * It exports the entry points that CyUsbSerialInterface/src/PInvoke.cs declares, taking that
  * project's records in their C# layouts. The device is plain: UART, SPI and PHDC loop back what is
  * written, I2C loops back per slave address, settings and configuration blocks read back as written,
  * and the bootloader keeps its memory and flash rows here.
