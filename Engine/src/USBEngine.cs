@@ -136,9 +136,7 @@ namespace Engine
 
 			foreach (ProducerConsumerPair pair in Factories)
 			{
-				IDisposable disposable = pair as IDisposable;
-				if (disposable != null)
-					disposable.Dispose();
+				pair.Dispose();
 			}
 
 			// Emptied so the next Run builds fresh pairs instead of reusing released ones.

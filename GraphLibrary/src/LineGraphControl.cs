@@ -90,7 +90,7 @@ namespace GraphLibrary
             Color.DarkMagenta,
             Color.DeepPink};
 
-        private Color[] BALCK_THEME_PALETTE = new Color[] { Color.FromArgb(255,0,0),
+        private Color[] BLACK_THEME_PALETTE = new Color[] { Color.FromArgb(255,0,0),
             Color.FromArgb(0,255,0),
             Color.FromArgb(255,255,0),
             Color.FromArgb(64,64,255),
@@ -192,7 +192,7 @@ namespace GraphLibrary
                         Graph.DashedGridColor = Color.Blue;
                         break;
                     case GraphColorSchema.BLACK:
-                        palette = BALCK_THEME_PALETTE;
+                        palette = BLACK_THEME_PALETTE;
                         for (int i = 0; i < Graph.DataSources.Count; i++)
                         {
                             Graph.DataSources[i].GraphColor = palette[i % palette.Length];
@@ -219,7 +219,7 @@ namespace GraphLibrary
         /// </summary>
         public void SetPlaySpeed(int playSpeed)
         {
-            this.Graph.PlaySpeed = (float)playSpeed;            
+            this.Graph.PlaySpeed = playSpeed;            
         }
 
         /// <summary>
@@ -247,7 +247,7 @@ namespace GraphLibrary
                     case GraphColorSchema.LIGHT_BLUE:
                         palette = LIGHT_BLUE_THEME_PALETTE; break;
                     case GraphColorSchema.BLACK:
-                        palette = BALCK_THEME_PALETTE; break;
+                        palette = BLACK_THEME_PALETTE; break;
                 }
             }
             catch (Exception e)
